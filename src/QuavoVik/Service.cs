@@ -98,7 +98,7 @@ namespace QuavoVik
                 if (string.IsNullOrEmpty(str_GetPostRes))
                 {
                     xpDoc_Post = new XPathDocument(new StringReader(postDetail));
-                    xpNav_Post = xpDoc_Post.CreateNavigator();
+                    xpNav_Post = xpDoc_Post.CreateNavigator().SelectSingleNode("POST");
                     str_GetPostRes = GetFile(xpNav_Post, AttachementType.Comments, out str_FilePath);
 
                     if (string.IsNullOrEmpty(str_GetPostRes) && File.Exists(str_FilePath))
