@@ -69,10 +69,11 @@ namespace Welbeza.Solutions.Facade.CommonFacade
         {
             XmlDocument files = new XmlDocument();
             files.LoadXml(fileCollectionXml);
+            string fileFolder = Store.TenantPath(m_TenantName, "Files");
             foreach (XmlNode file in files.SelectNodes("FILECOLLECTION/FILE"))
             {
-                string fileID = Store.NextId(Store.TenantPath(m_TenantName, "Files"));
-                File.Copy(file["PATH"].InnerText, Store.TenantPath(m_TenantName, "Files") + fileID);
+                string fileID = Store.NextId(fileFolder);
+                File.Copy(file["PATH"].InnerText, fileFolder + fileID);
                 Store.AddChild(file, "FILEID", fileID);
             }
             fileCollectionXml = files.OuterXml;

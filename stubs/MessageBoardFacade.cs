@@ -1,6 +1,6 @@
 // Stand-in for the Welbeza platform's message board (see ../shared/platform.md): posts and topics are
 // XML records in the store. Each call returns null when it succeeds and an error message when not.
-using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Text;
@@ -78,14 +78,18 @@ namespace Welbeza.Solutions.Facade.MessageBoardFacade
         {
             XmlDocument list = new XmlDocument();
             list.LoadXml(postXml);
-            XmlNode[] postIDs = Store.Nodes(list, "POST/POSTID").ToArray();
-            foreach (XmlNode postID in postIDs)
-                if (Store.LoadRecord(m_TenantName, "POST", postID.InnerText) == null)
-                    return "No post " + postID.InnerText;
-            foreach (XmlNode postID in postIDs)
+            List<XmlDocument> posts = new List<XmlDocument>();
+            foreach (XmlNode postID in list.SelectNodes("POST/POSTID"))
             {
-                Store.DeleteFiles(Store.LoadRecord(m_TenantName, "POST", postID.InnerText), m_TenantName);
-                File.Delete(Store.RecordPath(m_TenantName, "POST", postID.InnerText));
+                XmlDocument post = Store.LoadRecord(m_TenantName, "POST", postID.InnerText);
+                if (post == null)
+                    return "No post " + postID.InnerText;
+                posts.Add(post);
+            }
+            foreach (XmlDocument post in posts)
+            {
+                Store.DeleteFiles(post, m_TenantName);
+                File.Delete(Store.RecordPath(m_TenantName, "POST", post.SelectSingleNode("POST/POSTID").InnerText));
             }
             return null;
         }
