@@ -156,10 +156,17 @@ namespace Welbeza.CustomControls
             string strLocalizedStrings = "";
             string varAlVideoAnnotationReferences = "";
             string strContentURL = "";
-            // Only the user name, the reviewer list and the localized strings go through
-            // EncodeSpecialCharacters. The other FlashVars values are concatenated as they are.
+            // The user's, session's and tenant's values, the reviewer list and the localized strings
+            // go through EncodeSpecialCharacters, so that none of them can end the FlashVars attribute
+            // or add a key. The numbers, bools and theme name are concatenated as they are.
             ALSpecialCharHandling.EncodeSpecialCharacters(ref m_UserName);
             ALSpecialCharHandling.EncodeSpecialCharacters(ref reviewerList);
+            string loginName = m_UserLoginName, sessionID = m_SessionID, tenantName = m_TenantName, language = m_Language, userID = m_UserID;
+            ALSpecialCharHandling.EncodeSpecialCharacters(ref loginName);
+            ALSpecialCharHandling.EncodeSpecialCharacters(ref sessionID);
+            ALSpecialCharHandling.EncodeSpecialCharacters(ref tenantName);
+            ALSpecialCharHandling.EncodeSpecialCharacters(ref language);
+            ALSpecialCharHandling.EncodeSpecialCharacters(ref userID);
 
             // The video player and the media editor receive different FlashVars keys and label
             // formats, so the two branches cannot share one builder.
@@ -173,22 +180,22 @@ namespace Welbeza.CustomControls
                 // ToString, so ReadOnly is written as "True" or "False".
                 varAlVideoAnnotationReferences =
                          "lostrs=" + strLocalizedStrings +
-                         "&lname=" + m_UserLoginName +
+                         "&lname=" + loginName +
                          "&luserName=" + m_UserName +
                          "&alserver=" + m_IPAddress +
                          "&dheight=" + Height.Value +
                          "&dwidth=" + Width.Value +
                          "&discussionid=" + m_DiscussionId +
-                         "&sessionid=" + m_SessionID +
-                         "&tenantname=" + m_TenantName +
-                         "&language=" + m_Language +
-                         "&userid=" + m_UserID +
+                         "&sessionid=" + sessionID +
+                         "&tenantname=" + tenantName +
+                         "&language=" + language +
+                         "&userid=" + userID +
                          "&readonly=" + m_ReadOnly +
                          "&reviewers=" + reviewerList;
 
                 // The SWF path is built under the tenant name, so a null TenantName produces
                 // "//Common/...".
-                strContentURL = Welbeza.Solutions.ALSolutionCommon.AppendLastModifiedOn("/" + m_TenantName + "/Common/Swf/alvideoannotation.swf");
+                strContentURL = HttpUtility.HtmlAttributeEncode(Welbeza.Solutions.ALSolutionCommon.AppendLastModifiedOn("/" + m_TenantName + "/Common/Swf/alvideoannotation.swf"));
 
                 writer.RenderBeginTag(HtmlTextWriterTag.Div);
                 writer.AddAttribute("type", "text/javascript");
@@ -224,8 +231,8 @@ namespace Welbeza.CustomControls
 
                 writer.RenderEndTag();
 
-                // The object is written as raw markup with single-quoted attributes, so any value
-                // containing an apostrophe ends the attribute early.
+                // The object is written as raw markup with single-quoted attributes, so the user's,
+                // session's and tenant's values in them are encoded above.
                 writer.Write("<object  id='" + this.ID + "' type='application/x-shockwave-flash' width='" + currentWidth + "' height='" + currentHeight + "'  data='" + strContentURL + "'>");
                 writer.Write("<param name='allowscriptaccess' value='samedomain' />");
                 writer.Write("<param name='winmode' value='transparent' />");
@@ -246,20 +253,20 @@ namespace Welbeza.CustomControls
                 // "ln" is always sent empty. The full display name is carried in "fn".
                 varAlVideoAnnotationReferences =
                          "lostrs=" + strLocalizedStrings +
-                         "&log=" + m_UserLoginName +
+                         "&log=" + loginName +
                          "&fn=" + m_UserName +
                          "&ln=" + "" +
                          "&did=" + m_DiscussionId +
-                         "&sid=" + m_SessionID +
-                         "&tn=" + m_TenantName +
-                         "&l=" + m_Language +
-                         "&uid=" + m_UserID +
+                         "&sid=" + sessionID +
+                         "&tn=" + tenantName +
+                         "&l=" + language +
+                         "&uid=" + userID +
                          "&r=" + m_ReadOnly +
                          "&rvs=" + reviewerList +
                          "&ppe=" + m_ProfilePictureEnabled +
                          "&thn=" + m_ThemeName;
 
-                strContentURL = Welbeza.Solutions.ALSolutionCommon.AppendLastModifiedOn("/" + m_TenantName + "/Common/Swf/MediaEditor.swf");
+                strContentURL = HttpUtility.HtmlAttributeEncode(Welbeza.Solutions.ALSolutionCommon.AppendLastModifiedOn("/" + m_TenantName + "/Common/Swf/MediaEditor.swf"));
                 // Unlike the video branch, the editor fills its container (100% by 100%) and
                 // ignores Width, Height and the padding constants.
                 writer.Write("<object  id='" + this.ID + "' type='application/x-shockwave-flash' width='100%' height='100%'  data='" + strContentURL + "'>");
