@@ -116,6 +116,10 @@ namespace QuavoVik.Tests
             Assert.Equal(new[] { "999999", "The file could not be retrieved.", "clip.flv" }, result);
 
             Assert.Null(service.DeleteComment(" ", Session, Language, Tenant, "2"));
+
+            // topic 8's source is not in the file store
+            File.WriteAllText(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "data/demo/Records/TOPIC/8.xml"), "<TOPIC><TOPICID>8</TOPICID><TOPICOWNER TYPE='RELATION'>1</TOPICOWNER><TOPICDESCRIPTION>640X360</TOPICDESCRIPTION><FILESYSTEM><BINDER><FILE><FIELDNAME>TOPICATTACHMENTS</FIELDNAME><OBJECTID>8</OBJECTID><SCHEMAID>TOPIC</SCHEMAID><FILEID>99</FILEID><NAME>gone.flv</NAME></FILE></BINDER></FILESYSTEM></TOPIC>");
+            Assert.Equal("", service.GetDiscussion(8, Session, Language, Tenant, "2", new List<string>()).Source);
         }
     }
 }

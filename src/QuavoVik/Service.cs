@@ -288,9 +288,12 @@ namespace QuavoVik
 
                     getTopicResult = GetSourceFile(xpNav_Post, out sourcePath);
 
-                    builder_Source = new StringBuilder(100);
-                    builder_Source.AppendFormat("{0}{1}", ALSolutionCommon.GetHTTPDownloadFilePath(TenantName), sourcePath.Substring(sourcePath.LastIndexOf(@"\") + 1));
-                    obj_Discussion.Source = builder_Source.ToString();
+                    if (string.IsNullOrEmpty(getTopicResult))
+                    {
+                        builder_Source = new StringBuilder(100);
+                        builder_Source.AppendFormat("{0}{1}", ALSolutionCommon.GetHTTPDownloadFilePath(TenantName), sourcePath.Substring(sourcePath.LastIndexOf(@"\") + 1));
+                        obj_Discussion.Source = builder_Source.ToString();
+                    }
 
                     if (!String.IsNullOrEmpty(xpNav_Post.SelectSingleNode("TOPIC/TOPICDESCRIPTION").Value))
                     {
@@ -299,7 +302,7 @@ namespace QuavoVik
                         if (Int32.TryParse(strNo[0], out srcWidth))
                             obj_Discussion.SourceWidth = srcWidth;
 
-                        if (Int32.TryParse(strNo[1], out srcHeight))
+                        if (strNo.Length > 1 && Int32.TryParse(strNo[1], out srcHeight))
                             obj_Discussion.SourceHeight = srcHeight;
                     }
                 }
@@ -775,7 +778,7 @@ namespace QuavoVik
             }
             catch (Exception Ex)
             {
-                string excMsg = Ex.Message;
+                str_Res = Ex.Message;
             }
 
             return str_Res;
