@@ -104,9 +104,10 @@ namespace QuavoVik
                     if (string.IsNullOrEmpty(str_GetPostRes) && File.Exists(str_FilePath))
                     {
                         XmlSerializer Serializer = new XmlSerializer(typeof(Comment));
-                        TextReader Reader = new StreamReader(str_FilePath);
-                        obj_Comment = (Comment)Serializer.Deserialize(Reader);
-                        Reader.Close();
+                        using (TextReader Reader = new StreamReader(str_FilePath))
+                        {
+                            obj_Comment = (Comment)Serializer.Deserialize(Reader);
+                        }
                     }
                 }
             }
@@ -258,8 +259,10 @@ namespace QuavoVik
                             if (string.IsNullOrEmpty(strGetPostListRes) && File.Exists(str_FilePath))
                             { 
                                 Serializer = new XmlSerializer(typeof(Comment));
-                                Reader = new StreamReader(str_FilePath);
-                                obj_Comment = (Comment)Serializer.Deserialize(Reader);
+                                using (Reader = new StreamReader(str_FilePath))
+                                {
+                                    obj_Comment = (Comment)Serializer.Deserialize(Reader);
+                                }
                                 obj_Comment.DiscussionID = DiscussionId;
                                 UInt64.TryParse(xpNav_Comment.SelectSingleNode("POSTID").Value, out tempUint64);
                                 obj_Comment.CommentID = tempUint64;
@@ -269,7 +272,6 @@ namespace QuavoVik
                                 SetBackgroundParameters(xpNav_Comment, obj_Comment);                                    
 
                                 obj_Discussion.CommentList.Add(obj_Comment);
-                                Reader.Close();
                             }
                         }
                     }
@@ -649,10 +651,10 @@ namespace QuavoVik
                 xmlFilePath.Remove(0, xmlFilePath.Length);
                 xmlFilePath.AppendFormat(@"{0}\Background.png", folderPath.ToString());
                 
-                FileStream = new FileStream(xmlFilePath.ToString(), FileMode.CreateNew);
-
                 byte[] mybuffer;
                 mybuffer = Convert.FromBase64String(obj_Comment.Background);
+
+                FileStream = new FileStream(xmlFilePath.ToString(), FileMode.CreateNew);
                 FileStream.Write(mybuffer, 0, mybuffer.Length);
                 FileStream.Close();
 
