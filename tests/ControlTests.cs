@@ -7,7 +7,7 @@ using Xunit;
 
 namespace QuavoVik.Tests
 {
-    /// <summary>The QuavoVik control as a page renders it, for user 2 (bob) of the stub tenant "demo".</summary>
+    /// <summary>The QuavoVik control as a page renders it, for user 2 (bob) of the stub tenant "demo", and for a user 3 that the tests add, whose login name holds an apostrophe and an ampersand.</summary>
     public class ControlTests
     {
         static ControlTests()
