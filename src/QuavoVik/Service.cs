@@ -122,48 +122,48 @@ namespace QuavoVik
         // get entire background for comment again
         public List<string> GetCommentBackground(string Background_SchemaID, string Background_ObjectID, string sessionId, string language, string tenantName, string userId, string source, UInt64 commentId)
         {
-            string backgound = null;
+            string getFileResult = null;
             string strPath = null;
             StringBuilder builder_ThumbnailUrl = null;
             StringBuilder builder_Error = null;
-            List<string> Template = new List<string>();
+            List<string> Result = new List<string>();
             SessionID = sessionId;
             Language = language;
             TenantName = tenantName;
             UserID = userId;
             try
             {
-                Template.Add(commentId.ToString());
+                Result.Add(commentId.ToString());
                 builder_ThumbnailUrl = new StringBuilder(100);
                 builder_Error = new StringBuilder(100);
 
-                backgound = GetFile(Background_ObjectID, AttachmentFieldName, Background_SchemaID, "Background.png", false, out strPath);
+                getFileResult = GetFile(Background_ObjectID, AttachmentFieldName, Background_SchemaID, "Background.png", false, out strPath);
                 builder_ThumbnailUrl.AppendFormat("{0}{1}", ALSolutionCommon.GetHTTPDownloadFilePath(TenantName), strPath.Substring(strPath.LastIndexOf(@"\") + 1));
 
-                if (!string.IsNullOrEmpty(backgound))
+                if (!string.IsNullOrEmpty(getFileResult))
                 {
-                    Template.Add(backgound.ToString());
-                    Template.Add(source);
-                    return Template;
+                    Result.Add(getFileResult.ToString());
+                    Result.Add(source);
+                    return Result;
                 }
             }
             catch (Exception ex)
             {
                 builder_Error.AppendFormat("{0}: {1}", Localization.GetString("ALErrorResource", TenantName, "EXCEPTION_shared"), ex.Message);
-                Template.Add(builder_Error.ToString());
-                Template.Add(source);
-                return Template;
+                Result.Add(builder_Error.ToString());
+                Result.Add(source);
+                return Result;
             }
 
-            Template.Add(builder_ThumbnailUrl.ToString());
-            Template.Add(source);
-            return Template;
+            Result.Add(builder_ThumbnailUrl.ToString());
+            Result.Add(source);
+            return Result;
         }
 
         public string DeleteComment( string str_CommentIDList , string sessionId, string language, string tenantName, string userId)
         {
             StringBuilder builder_XML = null;
-            string builder_FullXML = null;
+            string str_FullXML = null;
             string str_Out = null;
             string[] commentID_List = null;
             Welbeza.Solutions.Facade.MessageBoardFacade.Post obj_PostFacade = null;
@@ -185,8 +185,8 @@ namespace QuavoVik
                         builder_XML.AppendFormat("<POSTID>{0}</POSTID>",CommentID);
                     }
                     builder_XML.AppendFormat("</POST>");
-                    builder_FullXML = builder_XML.ToString();
-                    str_Out = obj_PostFacade.DeletePost(builder_FullXML.ToString(),"");
+                    str_FullXML = builder_XML.ToString();
+                    str_Out = obj_PostFacade.DeletePost(str_FullXML.ToString(),"");
                     if (!string.IsNullOrEmpty(str_Out))
                     {
                         return str_Out;
@@ -205,7 +205,7 @@ namespace QuavoVik
         {
             Welbeza.Solutions.Facade.MessageBoardFacade.Topic obj_TopicFacade = null;
             string strGetPostListRes = null;
-            string reviewerPostIDList = null;
+            string postListOuterXml = null;
             XPathDocument xpDoc_PostList;
             XPathNavigator xpNav_PostList;
             string str_FilePath;
@@ -237,13 +237,13 @@ namespace QuavoVik
                 Localization.SetCultureForPage(Language, TenantName);
                 obj_Discussion = new Discussion();
                 obj_TopicFacade = new Welbeza.Solutions.Facade.MessageBoardFacade.Topic(SessionID, UserID,TenantName,Language);
-                strGetPostListRes = obj_TopicFacade.GetPostList(DiscussionId, ref reviewerPostIDList);
+                strGetPostListRes = obj_TopicFacade.GetPostList(DiscussionId, ref postListOuterXml);
 
                 StringBuilder tempBuilder = new StringBuilder(100);
                 if (string.IsNullOrEmpty(strGetPostListRes))
                 {
                     
-                    xpDoc_PostList = new XPathDocument(new StringReader(reviewerPostIDList));
+                    xpDoc_PostList = new XPathDocument(new StringReader(postListOuterXml));
                     xpNav_PostList = xpDoc_PostList.CreateNavigator();
                     xpI_Comments = xpNav_PostList.Select("TOPICCOLLECTION/TOPIC/TOPICPOST/POST");
 
@@ -299,12 +299,12 @@ namespace QuavoVik
 
                     if (!String.IsNullOrEmpty(xpNav_Post.SelectSingleNode("TOPIC/TOPICDESCRIPTION").Value))
                     {
-                        string[] strNo = xpNav_Post.SelectSingleNode("TOPIC/TOPICDESCRIPTION").Value.Split('X');
+                        string[] strSize = xpNav_Post.SelectSingleNode("TOPIC/TOPICDESCRIPTION").Value.Split('X');
 
-                        if (Int32.TryParse(strNo[0], out srcWidth))
+                        if (Int32.TryParse(strSize[0], out srcWidth))
                             obj_Discussion.SourceWidth = srcWidth;
 
-                        if (strNo.Length > 1 && Int32.TryParse(strNo[1], out srcHeight))
+                        if (strSize.Length > 1 && Int32.TryParse(strSize[1], out srcHeight))
                             obj_Discussion.SourceHeight = srcHeight;
                     }
                 }
@@ -335,7 +335,7 @@ namespace QuavoVik
             string str_SchemaID = null; 
             string str_FileName = null;
             XPathNavigator xpNav_File = null;
-            string backgroundforFileXPath = null;
+            string fileXPath = null;
             string sErrMsg = null;
             Boolean overWriteExisitingFile = true;
 
@@ -347,17 +347,17 @@ namespace QuavoVik
                 switch (attachementType)
                 {
                     case AttachementType.Comments:
-                            backgroundforFileXPath = "FILESYSTEM/BINDER/FILE/NAME[text()='comments.xml']";
+                            fileXPath = "FILESYSTEM/BINDER/FILE/NAME[text()='comments.xml']";
                             break;
                     case AttachementType.Background:
-                            backgroundforFileXPath = "FILESYSTEM/BINDER/FILE/NAME[text()='Background.png']";
+                            fileXPath = "FILESYSTEM/BINDER/FILE/NAME[text()='Background.png']";
                             break;
                     case AttachementType.Thumbnail:
-                            backgroundforFileXPath = "FILESYSTEM/BINDER/FILE/NAME[text()='Thumbnail.png']";
+                            fileXPath = "FILESYSTEM/BINDER/FILE/NAME[text()='Thumbnail.png']";
                             break;
                 }
 
-                xpNav_File = xpNav_Post.SelectSingleNode(backgroundforFileXPath);
+                xpNav_File = xpNav_Post.SelectSingleNode(fileXPath);
                 if (xpNav_File != null)
                 {
                     xpNav_File.MoveToParent();
@@ -553,7 +553,7 @@ namespace QuavoVik
             UInt64 UniqueID = 0;
             int commentOrder = 1;
             StringBuilder tempAbsPath;
-            Welbeza.Solutions.Facade.CommonFacade.FileTransfer obj_Download = null;
+            Welbeza.Solutions.Facade.CommonFacade.FileTransfer obj_Upload = null;
             StringBuilder postXMLStr;
             StringBuilder FileRequestBuilder;
             string postRes;
@@ -625,7 +625,7 @@ namespace QuavoVik
                 FileStream.Write(buffer, 0, buffer.Length);
                 FileStream.Close();
 
-                obj_Download = new Welbeza.Solutions.Facade.CommonFacade.FileTransfer(SessionID, UserID, TenantName, Language);
+                obj_Upload = new Welbeza.Solutions.Facade.CommonFacade.FileTransfer(SessionID, UserID, TenantName, Language);
 
                 FileRequestBuilder = new StringBuilder();
                 FileRequestBuilder.AppendFormat("<FILE Operation='CREATE' Order='{0}'>", commentOrder.ToString());
@@ -639,7 +639,7 @@ namespace QuavoVik
                 tempBuilder.AppendFormat("<FILECOLLECTION>{0}</FILECOLLECTION>", FileRequestBuilder.ToString());
                 postRes = tempBuilder.ToString();
 
-                obj_Download.SaveFile(ref postRes);
+                obj_Upload.SaveFile(ref postRes);
 
                 postRes = postRes.Replace("<FILECOLLECTION>", "");
                 postRes = postRes.Replace("</FILECOLLECTION>", "");
@@ -658,7 +658,7 @@ namespace QuavoVik
                 FileStream.Write(mybuffer, 0, mybuffer.Length);
                 FileStream.Close();
 
-                obj_Download = new Welbeza.Solutions.Facade.CommonFacade.FileTransfer(SessionID, UserID, TenantName, Language);
+                obj_Upload = new Welbeza.Solutions.Facade.CommonFacade.FileTransfer(SessionID, UserID, TenantName, Language);
 
                 FileRequestBuilder = new StringBuilder();
                 FileRequestBuilder.AppendFormat("<FILE Operation='CREATE' Order='{0}'>", commentOrder.ToString());
@@ -672,7 +672,7 @@ namespace QuavoVik
                 tempBuilder.AppendFormat("<FILECOLLECTION>{0}</FILECOLLECTION>", FileRequestBuilder.ToString());
                 postRes = tempBuilder.ToString();
 
-                obj_Download.SaveFile(ref postRes);
+                obj_Upload.SaveFile(ref postRes);
 
                 postRes = postRes.Replace("<FILECOLLECTION>", "");
                 postRes = postRes.Replace("</FILECOLLECTION>", "");
