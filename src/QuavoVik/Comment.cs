@@ -62,8 +62,7 @@ namespace QuavoVik
         public ulong CommentID
         {
             get { return m_CommentID; }
-            // The value is already a ulong, so this Convert call leaves it unchanged.
-            set { m_CommentID = Convert.ToUInt64(value); }
+            set { m_CommentID = value; }
         }
 
         private ulong m_DiscussionID;
@@ -72,7 +71,7 @@ namespace QuavoVik
         public ulong DiscussionID
         {
             get { return m_DiscussionID; }
-            set { m_DiscussionID = Convert.ToUInt64(value); }
+            set { m_DiscussionID = value; }
         }
 
         private string m_Background_FileID;

@@ -111,9 +111,8 @@ namespace QuavoVik
                     }
                 }
             }
-            catch (Exception Ex)
+            catch (Exception)
             {
-                string excMsg = Ex.Message;
             }
 
             return obj_Comment;
@@ -142,7 +141,7 @@ namespace QuavoVik
 
                 if (!string.IsNullOrEmpty(getFileResult))
                 {
-                    Result.Add(getFileResult.ToString());
+                    Result.Add(getFileResult);
                     Result.Add(source);
                     return Result;
                 }
@@ -186,7 +185,7 @@ namespace QuavoVik
                     }
                     builder_XML.AppendFormat("</POST>");
                     str_FullXML = builder_XML.ToString();
-                    str_Out = obj_PostFacade.DeletePost(str_FullXML.ToString(),"");
+                    str_Out = obj_PostFacade.DeletePost(str_FullXML,"");
                     if (!string.IsNullOrEmpty(str_Out))
                     {
                         return str_Out;
@@ -239,7 +238,6 @@ namespace QuavoVik
                 obj_TopicFacade = new Welbeza.Solutions.Facade.MessageBoardFacade.Topic(SessionID, UserID,TenantName,Language);
                 strGetPostListRes = obj_TopicFacade.GetPostList(DiscussionId, ref postListOuterXml);
 
-                StringBuilder tempBuilder = new StringBuilder(100);
                 if (string.IsNullOrEmpty(strGetPostListRes))
                 {
                     
@@ -277,7 +275,7 @@ namespace QuavoVik
                     }
 
                     obj_Discussion.CreatedBy = System.Convert.ToUInt64(xpNav_PostList.SelectSingleNode("TOPICCOLLECTION/TOPIC/TOPICOWNER/USER/USERID").Value);
-                    obj_Discussion.DiscussionId = System.Convert.ToUInt64(DiscussionId);
+                    obj_Discussion.DiscussionId = DiscussionId;
 
                 }
 
@@ -329,7 +327,6 @@ namespace QuavoVik
         private string GetFile(XPathNavigator xpNav_Post, AttachementType attachementType, out string str_FilePath)
         {
             string str_Res = null;
-            StringBuilder str_Builder = null;
             string str_ObjectID = null; 
             string str_FieldName = null;
             string str_SchemaID = null; 
@@ -340,7 +337,6 @@ namespace QuavoVik
             Boolean overWriteExisitingFile = true;
 
             str_FilePath = string.Empty;
-            str_Builder = new StringBuilder(100);
 
             try
             {
@@ -404,7 +400,6 @@ namespace QuavoVik
             StringBuilder str_Builder = null;
             StringBuilder str_Builder_FileRequest;           
             string str_InValue = null;
-            string str_OutValue = null;
             string str_File_Path = null;
             string str_Message;
             XPathDocument xpDoc_FileCollection;
