@@ -154,7 +154,7 @@ namespace Welbeza.CustomControls
             }
 
             string strLocalizedStrings = "";
-            string varAlVideoAnnotationReferences = "";
+            string strFlashVars = "";
             string strContentURL = "";
             // The user's, session's and tenant's values, the reviewer list and the localized strings
             // go through EncodeSpecialCharacters, so that none of them can end the FlashVars attribute
@@ -178,7 +178,7 @@ namespace Welbeza.CustomControls
                 // The key names in this string have to match the names the video player reads. The
                 // doubles, ulong and bool values are formatted with the current culture's
                 // ToString, so ReadOnly is written as "True" or "False".
-                varAlVideoAnnotationReferences =
+                strFlashVars =
                          "lostrs=" + strLocalizedStrings +
                          "&lname=" + loginName +
                          "&luserName=" + m_UserName +
@@ -236,7 +236,7 @@ namespace Welbeza.CustomControls
                 writer.Write("<object  id='" + this.ID + "' type='application/x-shockwave-flash' width='" + currentWidth + "' height='" + currentHeight + "'  data='" + strContentURL + "'>");
                 writer.Write("<param name='allowscriptaccess' value='samedomain' />");
                 writer.Write("<param name='winmode' value='transparent' />");
-                writer.Write("<param name='FlashVars' value ='" + varAlVideoAnnotationReferences + "'/>");
+                writer.Write("<param name='FlashVars' value ='" + strFlashVars + "'/>");
                 writer.Write("<param name='movie' value='" + strContentURL + "' />");
                 writer.Write("</object>");
 
@@ -251,7 +251,7 @@ namespace Welbeza.CustomControls
                 ALSpecialCharHandling.EncodeSpecialCharacters(ref strLocalizedStrings);
 
                 // "ln" is always sent empty. The full display name is carried in "fn".
-                varAlVideoAnnotationReferences =
+                strFlashVars =
                          "lostrs=" + strLocalizedStrings +
                          "&log=" + loginName +
                          "&fn=" + m_UserName +
@@ -271,7 +271,7 @@ namespace Welbeza.CustomControls
                 // ignores Width, Height and the padding constants.
                 writer.Write("<object  id='" + this.ID + "' type='application/x-shockwave-flash' width='100%' height='100%'  data='" + strContentURL + "'>");
                 writer.Write("<param name='allowscriptaccess' value='samedomain' />");
-                writer.Write("<param name='FlashVars' value ='" + varAlVideoAnnotationReferences + "'/>");
+                writer.Write("<param name='FlashVars' value ='" + strFlashVars + "'/>");
                 writer.Write("<param name='movie' value='" + strContentURL + "' />");
                 writer.Write("</object>");
             }
